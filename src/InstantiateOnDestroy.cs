@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class InstantiateOnDestroy : MonoBehaviour {
+	public GameObject	prefab;
+	
+	void OnDestroy(){
+		Instantiate(prefab, transform.position, transform.rotation);
+	}
+}
