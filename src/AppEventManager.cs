@@ -1,5 +1,5 @@
 using UnityEngine;
-using Utils;
+using static Utils;
 
 public class AppEventManager : MonoBehaviour {
 	private static AppEventManager instance;

@@ -76,7 +76,7 @@ public class GarageGUIController : MonoBehaviour
         }
 
         // sw and sh are in the scaled GUI space set by guiMatrix, not in screen pixels.
-        GUIUtils.GetAutoResizeVariables(out sw, out sh, out guiMatrix);
+        GUIUtils.GetAutoResizeVariables(ref sw, ref sh, ref guiMatrix);
 
         // The flick handler is attached to the main camera's FlickGesture; a flick left goes to
         // the next car.

@@ -81,7 +81,7 @@ public class HUDGUIController : MonoBehaviour
         player = GameObject.FindWithTag("Player").GetComponent<PlayerCarController>();
         weapon = GameObject.FindWithTag("Player").GetComponent<Weapon>();
 
-        GUIUtils.GetAutoResizeVariables(out sw, out sh, out guiMatrix);
+        GUIUtils.GetAutoResizeVariables(ref sw, ref sh, ref guiMatrix);
 
         // cache button dimensions
         leftButtonRect = new Rect(0f, sh - leftButtonStyle.fixedHeight, leftButtonStyle.fixedWidth, 

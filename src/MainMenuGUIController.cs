@@ -28,7 +28,7 @@ public class MainMenuGUIController : MonoBehaviour
         // Best score is read once on Start, so changes made while this menu is open do not show.
         hiscoreString = PlayerProfile.Instance.BestDistance.ToString("#,###,##0");
 
-        GUIUtils.GetAutoResizeVariables(out sw, out sh, out guiMatrix);
+        GUIUtils.GetAutoResizeVariables(ref sw, ref sh, ref guiMatrix);
     }
 
     private void OnGUI()

@@ -1,6 +1,8 @@
 using UnityEngine;
 
 namespace CarStates {
+    public enum SwitchLaneDirection { None, Left, Right }
+
     public abstract class CarState {
         protected Car car;
 
