@@ -8,7 +8,7 @@ namespace UnityEngine {
 		public static bool debug;
 	}
 
-	public class AndroidJavaObject : IDisposable {
+	public class AndroidJavaObject {
 		const string Player = "com.unity3d.player.UnityPlayer", Activity = "com.unity3d.player.UnityPlayerActivity",
 			Helper = "com.brarora.laneracer.UnityAndroidHelper";
 		readonly string className;
@@ -45,8 +45,6 @@ namespace UnityEngine {
 		static byte[] Hash(string what) {
 			return System.Security.Cryptography.SHA256.HashData(Encoding.UTF8.GetBytes(what + ":" + SystemInfo.deviceUniqueIdentifier));
 		}
-
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject {

@@ -5,19 +5,15 @@ using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine {
-	public class Texture : Object {
-		public int width, height;
-	}
+	public class Texture : Object { }
 
 	public class Texture2D : Texture {
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+		public Texture2D(int width, int height) { }
 	}
 
 	public class TextAsset : Object {
 		public string text { get; private set; }
-		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 		public TextAsset(string text) { this.text = text; }
-		public override string ToString() { return text; }
 	}
 
 	public static class Resources {
@@ -40,7 +36,6 @@ namespace UnityEngine {
 	public class AssetBundle : Object {
 		public readonly byte[] bytes;
 		public AssetBundle(byte[] bytes) { this.bytes = bytes; }
-		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 
 	public class AudioClip : Object {
@@ -50,12 +45,10 @@ namespace UnityEngine {
 
 	public class AudioSource : Behaviour {
 		public AudioClip clip { get; set; }
-		public float volume { get; set; } = 1f;
-		public bool loop { get; set; }
 		[NonSerialized] bool playing;
 		[NonSerialized] double startTime;
 		public bool isPlaying {
-			get { return playing && (loop || clip == null || clip.length <= 0 || Engine.time - startTime < clip.length); }
+			get { return playing && (clip == null || clip.length <= 0 || Engine.time - startTime < clip.length); }
 		}
 		// Logs the source's name as a played sound (EngineHost.TakeSounds).
 		public void Play() {
@@ -109,11 +102,9 @@ namespace UnityEngine {
 	public class ParticleSystem : Component {
 		[NonSerialized] bool playing;
 		public bool isPlaying { get { return playing; } }
-		public void Play() { Play(true); }
-		public void Play(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) p.playing = true; }
-		public void Stop() { Stop(true); }
-		public void Stop(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) p.playing = false; }
-		ParticleSystem[] Systems(bool withChildren) { return withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this }; }
+		// As Unity's default, with the particle systems below it.
+		public void Play() { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) p.playing = true; }
+		public void Stop() { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>()) p.playing = false; }
 	}
 
 	public class Camera : Behaviour {

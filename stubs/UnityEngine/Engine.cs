@@ -22,9 +22,10 @@ namespace UnityEngine {
 		const BindingFlags Declared = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
 		// ---- messages ----
-		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> methodCache = new Dictionary<(Type, string, int), MethodInfo>();
+		// The most derived method of that name (private ones too) taking argc arguments, or none.
 		internal static MethodInfo FindMethod(Type type, string name, int argc) {
-			string key = type.AssemblyQualifiedName + "|" + name + "|" + argc;
+			var key = (type, name, argc);
 			if (methodCache.TryGetValue(key, out MethodInfo found)) return found;
 			for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(Declared))
@@ -39,7 +40,7 @@ namespace UnityEngine {
 		internal static void Send(MonoBehaviour mb, string name, params object[] args) {
 			MethodInfo m = FindMethod(mb.GetType(), name, args.Length);
 			if (m == null) return;
-			try { m.Invoke(mb, m.GetParameters().Length == 0 ? null : args); }
+			try { m.Invoke(mb, args.Length == 0 || m.GetParameters().Length == 0 ? null : args); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, mb); }
 		}
 
@@ -47,16 +48,19 @@ namespace UnityEngine {
 			foreach (GameObject g in objects.ToArray()) {
 				if (!g.live || !g.activeInHierarchy) continue;
 				foreach (Component c in g.components.ToArray())
-					if (c is MonoBehaviour mb && mb.enabled && !mb.destroyed && EnsureStarted(mb) && mb.enabled && !mb.destroyed && g.activeInHierarchy)
+					if (c is MonoBehaviour mb && mb.enabled && !mb.destroyed && EnsureStarted(mb) && mb.enabled && g.activeInHierarchy)
 						Send(mb, name);
 			}
 		}
 
+		// To every script of an active live object, enabled or not (as Unity sends collision and application messages).
+		internal static void SendAll(GameObject g, string name, params object[] args) {
+			if (g.live && g.activeInHierarchy)
+				foreach (Component c in g.components.ToArray())
+					if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed) Send(mb, name, args);
+		}
 		internal static void Broadcast(string name, params object[] args) {
-			foreach (GameObject g in objects.ToArray())
-				if (g.live && g.activeInHierarchy)
-					foreach (Component c in g.components.ToArray())
-						if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed) Send(mb, name, args);
+			foreach (GameObject g in objects.ToArray()) SendAll(g, name, args);
 		}
 
 		internal static List<GameObject> Subtree(GameObject root, bool includeInactive) {
@@ -171,9 +175,7 @@ namespace UnityEngine {
 			map[ot] = t;
 			foreach (Component c in o.components) {
 				if (c is Transform || c.destroyed) continue;
-				var n = (Component)Activator.CreateInstance(c.GetType(), true);
-				n.go = g;
-				g.components.Add(n);
+				Component n = NewComponent(g, c.GetType());
 				map[c] = n;
 				pairs.Add(new KeyValuePair<Component, Component>(c, n));
 			}
@@ -211,7 +213,6 @@ namespace UnityEngine {
 				foreach (GameObject x in all)
 					foreach (Component c in x.components.ToArray())
 						if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed) Send(mb, "OnDestroy");
-				if (g.destroyed) return;
 				g.transform.parentValue?.children.Remove(g.transform);
 				g.transform.parentValue = null;
 				foreach (GameObject x in all) {
@@ -236,7 +237,7 @@ namespace UnityEngine {
 
 		// ---- scenes ----
 		internal static void LoadScene(int index) {
-			if (index < 0 || index >= scenes.Count) { Debug.LogError("Level " + index + " couldn't be loaded"); return; }
+			if (index < 0 || index >= scenes.Count) return;
 			pendingLoad = null;
 			for (int pass = 0; pass < 3; pass++) {
 				List<GameObject> roots = objects.FindAll(g => g.live && g.transform.parentValue == null && !g.keep);
@@ -334,7 +335,6 @@ namespace UnityEngine {
 			try { Dispatch("OnGUI"); }
 			finally { GUI.EndFrame(); }
 			ProcessDestroys();
-			Input.lastTouching = EngineHost.touching;
 			if (pendingLoad != null) {
 				string level = pendingLoad;
 				AsyncOperation op = pendingOp;
@@ -353,6 +353,5 @@ namespace UnityEngine {
 		public static float deltaTime { get { return Engine.inFixed ? fixedDeltaTime : 0.02f * timeScale; } }
 		public static float time { get { return (float)(Engine.inFixed ? Engine.fixedTime : Engine.time); } }
 		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
-		public static int frameCount { get { return Engine.frameCount; } }
 	}
 }

@@ -18,9 +18,6 @@ namespace UnityEngine {
 			components.Add(_transform);
 			Engine.objects.Add(this);
 		}
-		public GameObject(string name, params Type[] components) : this(name) {
-			foreach (Type t in components) AddComponent(t);
-		}
 
 		public Transform transform { get { return _transform; } }
 		public GameObject gameObject { get { return this; } }
@@ -83,10 +80,8 @@ namespace UnityEngine {
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
 		public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		static GameObject FindLive(Predicate<GameObject> match) {
 			foreach (GameObject g in Engine.objects)
@@ -96,8 +91,5 @@ namespace UnityEngine {
 		public static GameObject Find(string name) { return FindLive(g => g.name == name); }
 		public static GameObject FindWithTag(string tag) { return FindLive(g => g.tag == tag); }
 		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) {
-			return Engine.objects.FindAll(g => g.live && g.activeInHierarchy && g.tag == tag).ToArray();
-		}
 	}
 }

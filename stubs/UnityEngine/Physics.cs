@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Force = 0, Acceleration = 5 }
 
 	[Flags]
 	public enum RigidbodyConstraints {
@@ -17,7 +17,6 @@ namespace UnityEngine {
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;
-		public float drag { get; set; }
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
 		public RigidbodyConstraints constraints { get; set; }
@@ -27,15 +26,8 @@ namespace UnityEngine {
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z), ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode) {
-			float m = mass > 0 ? mass : 1f;
-			switch (mode) {
-				case ForceMode.Force: accel += force / m; break;
-				case ForceMode.Acceleration: accel += force; break;
-				case ForceMode.Impulse: velocity += force / m; break;
-				default: velocity += force; break;
-			}
+			accel += mode == ForceMode.Force ? force / mass : force;
 		}
 
 		internal void Integrate(float dt) {
@@ -43,7 +35,6 @@ namespace UnityEngine {
 			Vector3 v = velocity + accel * dt;
 			if (useGravity) v += Physics.gravity * dt;
 			accel = Vector3.zero;
-			if (drag > 0) v *= Math.Max(0f, 1f - drag * dt);
 			RigidbodyConstraints c = constraints;
 			if ((c & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
 			if ((c & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
@@ -194,10 +185,8 @@ namespace UnityEngine {
 		static void SendTo(Collider c, string message, object arg) {
 			GameObject g = c.gameObject;
 			Rigidbody rb = c.attachedRigidbody;
-			foreach (GameObject target in new[] { g, rb != null && !ReferenceEquals(rb.gameObject, g) ? rb.gameObject : null })
-				if (target != null && target.live && target.activeInHierarchy)
-					foreach (Component comp in target.components.ToArray())
-						if (comp is MonoBehaviour mb && mb.awoken && !mb.destroyed) Engine.Send(mb, message, arg);
+			Engine.SendAll(g, message, arg);
+			if (rb != null && !ReferenceEquals(rb.gameObject, g)) Engine.SendAll(rb.gameObject, message, arg);
 		}
 
 		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1) {

@@ -40,10 +40,6 @@ namespace UnityEngine {
 			LoadLevel(name);
 			return Engine.pendingOp = new AsyncOperation();
 		}
-		public static AsyncOperation LoadLevelAsync(int index) {
-			LoadLevel(index);
-			return Engine.pendingOp = new AsyncOperation();
-		}
 	}
 
 	public static class SystemInfo {
@@ -98,37 +94,29 @@ namespace UnityEngine {
 	}
 
 	public static class Input {
-		internal static bool lastTouching;
 		public static bool GetMouseButton(int button) { return button == 0 && EngineHost.touching; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && EngineHost.touching && !lastTouching; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && !EngineHost.touching && lastTouching; }
 		public static Vector3 mousePosition { get { return new Vector3(EngineHost.touchPosition.x, EngineHost.touchPosition.y, 0); } }
 	}
 
 	public static class PlayerPrefs {
-		// Values are int, float or string; the file has one "key<TAB>type<TAB>value" line each, with \ escapes.
+		// Values are int or string; the file has one "key<TAB>type<TAB>value" line each, with \ escapes.
 		internal static readonly Dictionary<string, object> values = new Dictionary<string, object>();
 		internal static string path;
 
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { return values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 		public static void SetInt(string key, int value) { values[key] = value; Save(); }
-		public static void SetFloat(string key, float value) { values[key] = value; Save(); }
 		public static void SetString(string key, string value) { values[key] = value ?? ""; Save(); }
 		public static void DeleteKey(string key) { if (values.Remove(key)) Save(); }
-		public static void DeleteAll() { values.Clear(); Save(); }
 
-		public static void Save() {
+		static void Save() {
 			if (path == null) return;
 			var sb = new StringBuilder();
 			foreach (var kv in values) {
-				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string text = kv.Value is float f ? f.ToString("R", System.Globalization.CultureInfo.InvariantCulture) : kv.Value.ToString();
-				sb.Append(Escape(kv.Key)).Append('\t').Append(type).Append('\t').Append(Escape(text)).Append('\n');
+				sb.Append(Escape(kv.Key)).Append(kv.Value is int ? "\ti\t" : "\ts\t").Append(Escape(kv.Value.ToString())).Append('\n');
 			}
 			File.WriteAllText(path, sb.ToString());
 		}
@@ -139,7 +127,7 @@ namespace UnityEngine {
 				string[] p = line.Split('\t');
 				if (p.Length != 3) continue;
 				string key = Unescape(p[0]), text = Unescape(p[2]);
-				values[key] = p[1] == "i" ? int.Parse(text) : p[1] == "f" ? (object)float.Parse(text, System.Globalization.CultureInfo.InvariantCulture) : text;
+				values[key] = p[1] == "i" ? int.Parse(text) : (object)text;
 			}
 		}
 		static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r"); }

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): Transform, the position/rotation/scale hierarchy of game objects.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -12,7 +11,7 @@ namespace UnityEngine {
 		public Transform parent {
 			get { return parentValue; }
 			set {
-				if (value == parentValue) return;
+				if (ReferenceEquals(value, parentValue)) return;
 				for (Transform t = value; t != null; t = t.parentValue) if (t == this) return;
 				Vector3 p = position, s = lossyScale;
 				Quaternion r = rotation;
@@ -28,9 +27,6 @@ namespace UnityEngine {
 				Engine.Wake(go);
 			}
 		}
-		public Transform root { get { Transform t = this; while (t.parentValue != null) t = t.parentValue; return t; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 
 		public Vector3 localPosition { get { return lp; } set { lp = value; } }
 		public Quaternion localRotation { get { return lr; } set { lr = value; } }
@@ -54,13 +50,6 @@ namespace UnityEngine {
 			get { return rotation.eulerAngles; }
 			set { rotation = Quaternion.Euler(value); }
 		}
-		public Vector3 localEulerAngles {
-			get { return lr.eulerAngles; }
-			set { lr = Quaternion.Euler(value); }
-		}
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(p, lossyScale); }
 		public Vector3 InverseTransformPoint(Vector3 p) { return Div(Quaternion.Inverse(rotation) * (p - position), lossyScale); }
@@ -69,14 +58,11 @@ namespace UnityEngine {
 		public void Translate(Vector3 translation) { position += rotation * translation; }
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 		public void Rotate(Vector3 eulerAngles) { lr = lr * Quaternion.Euler(eulerAngles); }
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
 			Vector3 f = worldPosition - position;
 			if (f.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(f, worldUp);
 		}
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
-		public void LookAt(Transform target) { LookAt(target.position); }
 
 		public Transform FindChild(string name) { return Find(name); }
 		public Transform Find(string name) {

@@ -8,10 +8,9 @@ namespace UnityEngine {
 	public class WWWForm {
 		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 	}
 
-	public class WWW : IDisposable {
+	public class WWW {
 		static HttpClient client;
 		static readonly Dictionary<string, byte[]> bundleCache = new Dictionary<string, byte[]>();
 		volatile bool done;
@@ -41,14 +40,12 @@ namespace UnityEngine {
 		}
 
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1f : 0f; } }
 		public string error { get { return done ? err : null; } }
 		public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
 		public string text { get { return done && data != null ? System.Text.Encoding.UTF8.GetString(data) : ""; } }
 		public AssetBundle assetBundle {
 			get { return bundle ?? (done && err == null && data != null ? bundle = new AssetBundle(data) { name = url } : null); }
 		}
-		public void Dispose() { }
 
 		// Like Uri.EscapeDataString, but spaces become '+'.
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
