@@ -26,7 +26,7 @@ public static class Program {
 		}
 		Scenes.Register();
 		EngineHost.LoadScene(scene);
-		Run(1);
+		Run(2);
 		Print();
 		string line;
 		while((line = Console.ReadLine()) != null) {
