@@ -117,8 +117,9 @@ public static class Program {
 			string text = item.text.Replace("\n", " ");
 			parts.Add(item.isButton ? "[" + text + "]" : text);
 		}
-		Console.WriteLine("== " + Application.loadedLevelName + " == " + string.Join("  ", parts));
+		//the screen line comes last, so that it ends what one command printed
 		if(sounds.Count > 0) Console.WriteLine("sounds: " + string.Join(", ", sounds));
 		sounds.Clear();
+		Console.WriteLine("== " + Application.loadedLevelName + " == " + string.Join("  ", parts));
 	}
 }

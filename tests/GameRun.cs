@@ -106,7 +106,7 @@ public sealed class GameRun : IDisposable {
 	}
 }
 
-// One start of Example.dll: commands go in one a line, each answered by a screen line "== Scene == ...".
+// One start of Example.dll: commands go in one a line, each answered by what happened, then a screen line "== Scene == ...".
 public sealed class Game : IDisposable {
 	readonly Process p;
 	readonly List<string> lines = new List<string>();

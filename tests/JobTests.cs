@@ -218,7 +218,8 @@ public class JobTests {
 		run.WritePrefs(Done, Profile(0, 499));
 		Game g = Race(run);
 		int mark = g.Mark;
-		string first = ToResults(g);
+		ToResults(g);
+		string first = g.Send("wait 0.02");
 		string results = g.Send("wait 1.5");
 		Assert.Contains("ResultsTally", g.Since(mark));
 		int distance = Figure(results, "DISTANCE");
@@ -367,7 +368,7 @@ public class JobTests {
 		using GameRun run = new GameRun("--bundle-version", "3");
 		string url = "http://127.0.0.1:" + run.port + "/";
 		Game g = run.Start("--scene", "Loader", "--bundle-server", url);
-		Assert.StartsWith("== Loader ==", g.Output);
+		Assert.StartsWith("== Loader ==", g.Output.Split('\n').First(l => l.StartsWith("== ")));
 		Assert.StartsWith("== Main ==", g.Until("wait 0.5", "== Main ==", 20));
 		Assert.True(run.WaitServer("bundle: /bundles/main.unity3d"));
 		Assert.Contains("bundle version: /bundles/version.txt -> 3", run.ServerOutput);

@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -85,29 +83,24 @@ public class RuleTests {
 
 	[Fact]
 	public void LoginRenumbersQueuedChangeEventsAfterTheServersLastId() {
-		var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
-		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "StormServer.dll"));
-		start.ArgumentList.Add("--port");
-		start.ArgumentList.Add("0");
-		using Process server = Process.Start(start);
+		using GameRun run = new GameRun();
 		IWebProxy proxy = HttpClient.DefaultProxy;
 		try {
-			string line = server.StandardOutput.ReadLine();
-			HttpClient.DefaultProxy = new WebProxy(line.Substring(line.LastIndexOf(' ') + 1));
-			Assert.Equal(new[] { 1, 2, 3 }, IdsAfterLogin("7,100,a,x;8,100,b,x;9,100,c,x"));
-			Until(() => Events().Count == 0, 1000, 10);
-			Assert.Equal(new[] { 4, 5, 6, 7 }, IdsAfterLogin("4,100,d,x;5,100,e,x;9,100,f,x;12,100,g,x"));
+			HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + run.port);
+			Assert.Equal(new[] { "1: a x", "2: b x", "3: c x" }, SentAfterLogin(run, "7,100,a,x;8,100,b,x;9,100,c,x"));
+			Assert.Equal(new[] { "4: d x", "5: e x", "6: f x", "7: g x" }, SentAfterLogin(run, "4,100,d,x;5,100,e,x;9,100,f,x;12,100,g,x"));
 		} finally {
 			HttpClient.DefaultProxy = proxy;
-			server.Kill();
 		}
 	}
 
-	static int[] IdsAfterLogin(string savedEvents) {
+	// The change events the server printed as applied after a login with these events saved.
+	static string[] SentAfterLogin(GameRun run, string savedEvents) {
+		int before = run.Count("change event ");
 		Reset(("ChangeEvents", savedEvents));
 		StormApi.Instance.PerformLogin();
-		Until(() => StormApi.Instance.HasLoggedIn, 1000, 10);
-		return Events().Select(e => e.id).ToArray();
+		Until(() => StormApi.Instance.HasLoggedIn && Events().Count == 0 && run.Count("change event ") >= before + savedEvents.Split(';').Length, 1000, 10);
+		return run.ServerOutput.Split('\n').Where(l => l.StartsWith("change event ")).Skip(before).Select(l => l.Substring(13)).ToArray();
 	}
 
 	[Fact]
