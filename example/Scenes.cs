@@ -127,7 +127,7 @@ public static class Scenes {
 	static void SoundObjects() {
 		GameObject fx = new GameObject("SoundFXManager");
 		fx.AddComponent<SoundFXManager>();
-		foreach(string s in soundNames) Child(fx, s, Vector3.zero).AddComponent<AudioSource>();
+		foreach(string s in soundNames) Child(fx, s, Vector3.zero).AddComponent<AudioSource>().clip = Clip(s, 1);
 		GameObject music = new GameObject("BackgroundMusic");
 		music.AddComponent<BackgroundMusic>();
 		MusicChain chain = music.AddComponent<MusicChain>();
@@ -160,6 +160,7 @@ public static class Scenes {
 		GameObject bombBlast = Asset("BombExplosion");
 		bombBlast.tag = "Weapon";
 		Box(bombBlast, new Vector3(3, 2, 3), true);
+		((BoxCollider)bombBlast.collider).center = Vector3.zero;
 		bombBlast.AddComponent<DestroyByTime>();
 		bombBlast.AddComponent<Grow>();
 		GameObject bombParticles = Effect("BombParticles");

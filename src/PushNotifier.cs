@@ -65,7 +65,7 @@ public static class PushNotifier
 				{
 					// Keys must be numeric text, or Convert.ToInt32 throws; a repeated id makes
 					// Add throw.
-					pushNotifications.Add(Convert.ToInt32(id), constantsJSON[id].ToString());
+					pushNotifications.Add(Convert.ToInt32(id), constantsJSON[id].Value);
 				}
 
 				// The server list is saved so later sessions without login use the latest copy.
@@ -96,7 +96,7 @@ public static class PushNotifier
 				//iterate through json and add to push notification list
 				foreach(string id in json.AsObject.Keys)
 				{
-					pushNotifications.Add(Convert.ToInt32(id), json[id].ToString());
+					pushNotifications.Add(Convert.ToInt32(id), json[id].Value);
 				}
 			}
 		}

@@ -5,8 +5,8 @@ public class SetupController : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-        // On a failed login show the LoginFail screen, unless the answer sent the game to Warning
-        StormApi.OnLoginFail += () => { if(!PlayerPrefs.HasKey("mandatoryNoticeJSON")) Application.LoadLevel("LoginFail"); };
+        // On a failed login while the main menu shows, show the LoginFail screen, unless the answer sent the game to Warning
+        StormApi.OnLoginFail += () => { if(Application.loadedLevelName == "MainMenu" && !PlayerPrefs.HasKey("mandatoryNoticeJSON")) Application.LoadLevel("LoginFail"); };
 
         // Perform login
         StormApi.Instance.PerformLogin();

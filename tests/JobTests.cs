@@ -54,7 +54,7 @@ public class JobTests {
 		Game g = run.Start("--prefs", run.prefs);
 		Assert.Equal("== MainMenu == [PLAY]  [SETTINGS]  HIGH SCORE  0", g.Send("wait 0.5"));
 		Served(run, g, "login: {");
-		Assert.Contains("sounds: BackgroundMusic", g.Quit());
+		Assert.StartsWith("sounds: BackgroundMusic\n", g.Quit());
 		Assert.Equal("1", run.Prefs("PushNotificationEnabled"));
 		Assert.NotNull(run.Prefs("AppConstantsJSON"));
 	}
@@ -70,6 +70,13 @@ public class JobTests {
 		g.Send("click RETRY");
 		Served(run, g, "login: {");
 		Assert.StartsWith("== Garage == GARAGE  LEVEL 1", g.Send("click START"));
+		TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+		silent.Start();
+		g = run.StartVia(((IPEndPoint)silent.LocalEndpoint).Port);
+		g.Send("click PLAY");
+		Assert.StartsWith("== Main ==", g.Send("wait 6"));
+		Assert.DoesNotContain("LoginFail", g.Quit());
+		silent.Stop();
 	}
 
 	[Fact]
@@ -169,7 +176,7 @@ public class JobTests {
 		run.WritePrefs(Done, Profile(0, 0));
 		Game g = Race(run);
 		Assert.Equal(new[] { "CountdownCount", "CountdownCount", "CountdownCount", "CountdownFinal" }, Sounds(g.Output).Where(s => s.StartsWith("Countdown")));
-		Assert.Matches("== Main == (\\d+ m|0)  \\d+  BEST  \\d+  MPH  \\d+  \\[LEFT\\]  \\[RIGHT\\]  \\[JUMP\\]  \\[FIRE\\]  \\[PAUSE\\]", g.Send("tap left"));
+		Assert.Matches("== Main == 50.00 FPS  (\\d+ m|0)  \\d+  BEST  \\d+  MPH  \\d+  \\[LEFT\\]  \\[RIGHT\\]  \\[JUMP\\]  \\[FIRE\\]  \\[PAUSE\\]", g.Send("tap left"));
 		g.Send("wait 0.5");
 		g.Send("tap right");
 		int mark = g.Mark;
@@ -180,6 +187,7 @@ public class JobTests {
 		Assert.Contains("CHECKPOINT!", g.Until("wait 0.5", "CHECKPOINT!", 400));
 		g.Send("wait 0.1");
 		Assert.Contains("InGameBannerMessage", g.Since(mark));
+		Assert.DoesNotContain("CHECKPOINT!", g.Send("wait 2.5"));
 		ToResults(g);
 		string results = g.Send("wait 1.5");
 		Assert.Contains("[GARAGE]  [REPLAY]", results);
@@ -195,7 +203,7 @@ public class JobTests {
 		using GameRun run = new GameRun();
 		run.WritePrefs(Done);
 		Game g = Race(run);
-		const string paused = "== Main == PAUSED  [RESUME]  [RESTART]  [SETTINGS]  [LOBBY]  [CLOSE]";
+		const string paused = "== Main == 50.00 FPS  PAUSED  [RESUME]  [RESTART]  [SETTINGS]  [LOBBY]  [CLOSE]";
 		Assert.Equal(paused, g.Send("tap pause"));
 		Assert.Equal(paused, g.Send("wait 1"));
 		Assert.Contains("SETTINGS  [TERMS OF SERVICE]", g.Send("click SETTINGS"));
@@ -298,12 +306,12 @@ public class JobTests {
 		g.Until("wait 0.5", "CarCollision", 20);
 		string again = g.Until("wait 0.5", "CAR AHEAD!", 20);
 		Assert.Contains("sounds: CarCollision", g.Since(mark));
-		Assert.Contains("== Main == 0  0  BEST  0  [LEFT]  [RIGHT]  [PAUSE]  CAR AHEAD!", again);
+		Assert.Contains("== Main == 50.00 FPS  0  0  BEST  0  [LEFT]  [RIGHT]  [PAUSE]  CAR AHEAD!", again);
 		g.Send("tap left");
 		Assert.Contains("Tap JUMP", g.Until("wait 0.5", "Tap JUMP", 30));
 		Assert.Equal("1", run.Prefs("TutorialProgress"));
 		g.Until("wait 0.5", "Watch your FUEL!", 80);
-		Assert.Matches("== Main == \\d+ m  ", g.Until("wait 0.5", " m  ", 40));
+		Assert.Matches("== Main == 50.00 FPS  \\d+ m  ", g.Until("wait 0.5", " m  ", 40));
 		Assert.Equal("100", run.Prefs("TutorialProgress"));
 		g.Send("wait 1");
 		mark = g.Mark;
@@ -337,7 +345,7 @@ public class JobTests {
 		g.Send("wait 0.5");
 		int mark = g.Mark;
 		g.Send("pause");
-		Assert.Matches("device: scheduleNotification id=0 in 1440 min: Speed Racing: .*\\ndevice: scheduleNotification id=1 in 4320 min", g.Since(mark));
+		Assert.Contains("device: scheduleNotification id=0 in 1440 min: Speed Racing: Your car is fueled up and waiting. Hit the road!\ndevice: scheduleNotification id=1 in 4320 min", g.Since(mark));
 		mark = g.Mark;
 		g.Send("resume");
 		Assert.Equal("device: cancelNotification id=0\ndevice: cancelNotification id=1", string.Join("\n", g.Since(mark).Split('\n').Where(l => l.StartsWith("device:"))));
@@ -384,7 +392,7 @@ public class JobTests {
 		run.WritePrefs(Done);
 		Game g = run.Start("--unpaced", "--prefs", run.prefs);
 		g.Send("wait 9");
-		Assert.True(Sounds(g.Output).Count(s => s == "BackgroundMusic") >= 3, g.Output);
+		Assert.Equal(2, Sounds(g.Output).Count(s => s == "BackgroundMusic"));
 		g.Send("click SETTINGS");
 		g.Send("click SOUNDS : ON");
 		g.Send("click CLOSE");

@@ -234,6 +234,37 @@ public class RuleTests {
 		Assert.IsType<MagnetPowerUpEffect>(Get(powerUps, "currPowerUp"));
 	}
 
+	static Car Traffic(int prefab, float lane, float z) {
+		GameObject car = (GameObject)UnityEngine.Object.Instantiate(Controller().GetComponent<ObstacleManager>().obstaclePrefabs[prefab], new Vector3(lane, 0, z), Quaternion.identity);
+		return car.GetComponent<Car>();
+	}
+
+	[Fact]
+	public void ABombBlastReachesTheCarBesideItHoweverTheBombTumbled() {
+		Reset(TutorialDone);
+		GameVariables.selectedCarPrefabName = "BombCar";
+		PlayerCarController player = StartMain();
+		Car car = Traffic(0, 0, player.transform.position.z + 40);
+		EngineHost.Frame();
+		GameObject bomb = ((BombWeapon)player.Weapon).bombPrefab;
+		UnityEngine.Object.Destroy(UnityEngine.Object.Instantiate(bomb, car.transform.position + new Vector3(1.5f, 0, 0), Quaternion.Euler(180, 0, 0)));
+		Frames(2);
+		Assert.Same(Get(car, "explodedState"), car.State);
+	}
+
+	[Fact]
+	public void ACrashSwitchCarRunIntoASlowerCarIsPushedBackAndSwervesOnceItsCrashIsOver() {
+		Reset(TutorialDone);
+		float z = StartMain().transform.position.z + 40;
+		Car stopped = Traffic(0, 0, z + 3), crashSwitch = Traffic(1, 0, z);
+		stopped.topSpeed = stopped.initSpeed = 0;
+		crashSwitch.initSpeed = 8;
+		Until(() => crashSwitch.State == Get(crashSwitch, "crashedState"), 50);
+		Assert.Equal(stopped.rigidbody.velocity.z, crashSwitch.rigidbody.velocity.z, 0.01f);
+		Assert.True(crashSwitch.transform.position.z + 1.6f <= stopped.transform.position.z + 0.01f);
+		Until(() => (int)Get(crashSwitch, "currLane") != 0, 100);
+	}
+
 	[Theory]
 	[InlineData(400, 600, "NEW CAR\nUNLOCKED!")]
 	[InlineData(600, 700, "NEXT UNLOCK\nAT 1500m")]

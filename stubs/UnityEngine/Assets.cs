@@ -50,9 +50,9 @@ namespace UnityEngine {
 		public bool isPlaying {
 			get { return playing && (clip == null || clip.length <= 0 || Engine.time - startTime < clip.length); }
 		}
-		// Logs the source's name as a played sound (EngineHost.TakeSounds).
+		// Logs the source's name as a played sound (EngineHost.TakeSounds); a source with no clip plays nothing.
 		public void Play() {
-			if (!enabled || !gameObject.live || !gameObject.activeInHierarchy) return;
+			if (clip == null || !enabled || !gameObject.live || !gameObject.activeInHierarchy) return;
 			playing = true;
 			startTime = Engine.time;
 			EngineHost.sounds.Add(gameObject.name);

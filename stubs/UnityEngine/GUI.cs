@@ -23,6 +23,11 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			items = new List<ScreenItem>();
+			// A GUIText is drawn under the OnGUI items, so its text is the first label of the screen.
+			foreach (GameObject g in Engine.objects)
+				if (g.live && g.activeInHierarchy)
+					foreach (Component c in g.components)
+						if (c is GUIText t && t.enabled && !t.destroyed) AddLabel(t.text, null);
 			matrix = Matrix4x4.identity;
 			GUILayout.Reset();
 			click = pendingClick;
@@ -43,15 +48,22 @@ namespace UnityEngine
 			return new Rect(x, y, Math.Max(a.x, b.x) - x, Math.Max(a.y, b.y) - y);
 		}
 
-		internal static void AddLabel(string text, Rect r)
+		// An item whose rectangle is known (null: placed by layout) and lies wholly outside the screen is not on it.
+		static bool OffScreen(Rect? r)
 		{
-			if (!string.IsNullOrEmpty(text)) items.Add(new ScreenItem { text = text, screenRect = r });
+			return r != null && (r.Value.xMax < 0 || r.Value.yMax < 0 || r.Value.xMin > Screen.width || r.Value.yMin > Screen.height);
 		}
 
-		internal static bool AddButton(string text, Texture image, GUIStyle style, Rect r)
+		internal static void AddLabel(string text, Rect? r)
 		{
+			if (!string.IsNullOrEmpty(text) && !OffScreen(r)) items.Add(new ScreenItem { text = text, screenRect = r ?? new Rect() });
+		}
+
+		internal static bool AddButton(string text, Texture image, GUIStyle style, Rect? r)
+		{
+			if (OffScreen(r)) return false;
 			string label = !string.IsNullOrEmpty(text) ? text : image != null ? image.name : style != null ? style.name : "";
-			items.Add(new ScreenItem { text = label, isButton = true, screenRect = r });
+			items.Add(new ScreenItem { text = label, isButton = true, screenRect = r ?? new Rect() });
 			if (click == null || click != label) return false;
 			click = null;
 			return true;
@@ -98,21 +110,21 @@ namespace UnityEngine
 
 		public static void FlexibleSpace() { }
 
-		public static void Label(string text, params GUILayoutOption[] options) { GUI.AddLabel(text, new Rect()); }
-		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.AddLabel(text, new Rect()); }
+		public static void Label(string text, params GUILayoutOption[] options) { GUI.AddLabel(text, null); }
+		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.AddLabel(text, null); }
 		public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options)
 		{
-			GUI.AddLabel(content != null ? content.text : null, new Rect());
+			GUI.AddLabel(content != null ? content.text : null, null);
 		}
 		public static void Label(Texture image, params GUILayoutOption[] options) { }
 
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
 		{
-			return GUI.AddButton(text, null, style, new Rect());
+			return GUI.AddButton(text, null, style, null);
 		}
 		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options)
 		{
-			return GUI.AddButton(content != null ? content.text : null, content != null ? content.image : null, style, new Rect());
+			return GUI.AddButton(content != null ? content.text : null, content != null ? content.image : null, style, null);
 		}
 
 		public static GUILayoutOption Width(float width) { return new GUILayoutOption("width", width); }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): a small physics step (rigid bodies, box colliders as world-space boxes,
-// trigger/collision enter messages), Physics queries and LayerMask.
+// trigger/collision enter messages, solid contacts pushed apart), Physics queries and LayerMask.
 using System;
 using System.Collections.Generic;
 
@@ -138,6 +138,7 @@ namespace UnityEngine {
 			List<Box> boxes = Boxes();
 			var now = new HashSet<long>();
 			var events = new List<KeyValuePair<Box, Box>>();
+			var solid = new List<KeyValuePair<Box, Box>>();
 			for (int i = 0; i < boxes.Count; i++)
 				for (int j = i + 1; j < boxes.Count; j++) {
 					Box a = boxes[i], b = boxes[j];
@@ -145,8 +146,11 @@ namespace UnityEngine {
 					long key = ((long)Math.Min(a.c.id, b.c.id) << 32) | (uint)Math.Max(a.c.id, b.c.id);
 					now.Add(key);
 					if (!touching.Contains(key)) events.Add(new KeyValuePair<Box, Box>(a, b));
+					if (!a.c.isTrigger && !b.c.isTrigger) solid.Add(new KeyValuePair<Box, Box>(a, b));
 				}
 			touching = now;
+			// Contacts are resolved before the messages are sent, as Unity does.
+			foreach (var p in solid) Resolve(p.Key, p.Value);
 			var kinds = new List<bool>();
 			foreach (var e in events) kinds.Add(e.Key.c.isTrigger || e.Value.c.isTrigger);
 			for (int i = 0; i < events.Count; i++) {
@@ -162,6 +166,31 @@ namespace UnityEngine {
 					SendTo(b.c, "OnCollisionEnter", MakeCollision(b, a, -n, point));
 				}
 			}
+		}
+
+		// Pushes two solid boxes apart along the axis of least overlap until they just touch, and removes their closing
+		// velocity along it: two bodies take their mean velocity, one body against a static collider stops.
+		static void Resolve(Box a, Box b) {
+			a.c.GetBox(out a.min, out a.max);
+			b.c.GetBox(out b.min, out b.max);
+			if (!Overlap(a, b)) return;
+			Vector3 n = Normal(a, b);
+			int axis = n.x != 0 ? 0 : n.y != 0 ? 1 : 2;
+			float depth = Math.Abs(Vector3.Dot(n, new Vector3(Math.Min(a.max.x, b.max.x) - Math.Max(a.min.x, b.min.x),
+				Math.Min(a.max.y, b.max.y) - Math.Max(a.min.y, b.min.y), Math.Min(a.max.z, b.max.z) - Math.Max(a.min.z, b.min.z))));
+			bool ma = Movable(a.rb, axis), mb = Movable(b.rb, axis);
+			if (!ma && !mb) return;
+			float share = ma && mb ? depth / 2 : depth;
+			if (ma) a.rb.transform.position += n * share;
+			if (mb) b.rb.transform.position -= n * share;
+			float va = a.rb != null ? Vector3.Dot(a.rb.velocity, n) : 0, vb = b.rb != null ? Vector3.Dot(b.rb.velocity, n) : 0;
+			if (va >= vb) return;
+			float target = ma && mb ? (va + vb) / 2 : ma ? vb : va;
+			if (ma) a.rb.velocity += n * (target - va);
+			if (mb) b.rb.velocity += n * (target - vb);
+		}
+		static bool Movable(Rigidbody rb, int axis) {
+			return rb != null && !rb.isKinematic && ((int)rb.constraints & ((int)RigidbodyConstraints.FreezePositionX << axis)) == 0;
 		}
 
 		// Unit normal along the axis of least overlap, pointing from b toward a.
