@@ -176,8 +176,7 @@ namespace UnityEngine {
 			if (!Overlap(a, b)) return;
 			Vector3 n = Normal(a, b);
 			int axis = n.x != 0 ? 0 : n.y != 0 ? 1 : 2;
-			float depth = Math.Abs(Vector3.Dot(n, new Vector3(Math.Min(a.max.x, b.max.x) - Math.Max(a.min.x, b.min.x),
-				Math.Min(a.max.y, b.max.y) - Math.Max(a.min.y, b.min.y), Math.Min(a.max.z, b.max.z) - Math.Max(a.min.z, b.min.z))));
+			float depth = Math.Abs(Vector3.Dot(n, Overlaps(a, b)));
 			bool ma = Movable(a.rb, axis), mb = Movable(b.rb, axis);
 			if (!ma && !mb) return;
 			float share = ma && mb ? depth / 2 : depth;
@@ -193,14 +192,18 @@ namespace UnityEngine {
 			return rb != null && !rb.isKinematic && ((int)rb.constraints & ((int)RigidbodyConstraints.FreezePositionX << axis)) == 0;
 		}
 
+		// How far the two boxes overlap along each axis.
+		static Vector3 Overlaps(Box a, Box b) {
+			return new Vector3(Math.Min(a.max.x, b.max.x) - Math.Max(a.min.x, b.min.x),
+				Math.Min(a.max.y, b.max.y) - Math.Max(a.min.y, b.min.y), Math.Min(a.max.z, b.max.z) - Math.Max(a.min.z, b.min.z));
+		}
+
 		// Unit normal along the axis of least overlap, pointing from b toward a.
 		static Vector3 Normal(Box a, Box b) {
-			float ox = Math.Min(a.max.x, b.max.x) - Math.Max(a.min.x, b.min.x);
-			float oy = Math.Min(a.max.y, b.max.y) - Math.Max(a.min.y, b.min.y);
-			float oz = Math.Min(a.max.z, b.max.z) - Math.Max(a.min.z, b.min.z);
+			Vector3 o = Overlaps(a, b);
 			Vector3 d = a.min + a.max - (b.min + b.max);
-			if (ox <= oy && ox <= oz) return new Vector3(d.x < 0 ? -1 : 1, 0, 0);
-			if (oy <= oz) return new Vector3(0, d.y < 0 ? -1 : 1, 0);
+			if (o.x <= o.y && o.x <= o.z) return new Vector3(d.x < 0 ? -1 : 1, 0, 0);
+			if (o.y <= o.z) return new Vector3(0, d.y < 0 ? -1 : 1, 0);
 			return new Vector3(0, 0, d.z < 0 ? -1 : 1);
 		}
 		static Collision MakeCollision(Box self, Box other, Vector3 normal, Vector3 point) {
