@@ -29,7 +29,7 @@ public static class Scenes {
 			GameObject background = new GameObject("Background");
 			background.AddComponent<GUITexture>();
 			background.AddComponent<FullScreenGUITexture>();
-			background.AddComponent<Move>().speed = 0.001f;
+			background.AddComponent<Move>().speed = 0.05f;
 			GameObject menu = new GameObject("MainMenu");
 			GameObject settingsObj = Object.Instantiate(settings) as GameObject;
 			settingsObj.SetActive(false);

@@ -28,10 +28,11 @@ public static class AppSoundManager {
 		musicEnabled = json["musicEnabled"].AsBool;
 
 		//initialize sound/music managers with settings
-		AudioListener.volume = (globalEnabled ? 100.0f : 0.0f);
+		AudioListener.volume = (globalEnabled ? 1.0f : 0.0f);
 		// Requires objects named SoundFXManager and BackgroundMusic in the loaded scene.
 		SoundFXManager.Instance.Enable(soundsEnabled);
 		BackgroundMusic.Instance.Enable(musicEnabled);
+		initialized = true;
 	}
 
 	/// <summary>
@@ -53,7 +54,7 @@ public static class AppSoundManager {
 
 	public static void Enable(bool enable) {
 		globalEnabled = enable;
-		AudioListener.volume = (globalEnabled ? 100.0f : 0.0f);
+		AudioListener.volume = (globalEnabled ? 1.0f : 0.0f);
 		SaveSettings();
 	}
 

@@ -28,7 +28,7 @@ public class ChangeEvent {
 	}
 
 	public string ToCSV() {
-		return string.Format("{0},{1},{2},{3}", id, time, type, string.Join(",", args));
+		return string.Format("{0},{1},{2}{3}", id, time, type, args.Length > 0 ? "," + string.Join(",", args) : "");
 	}
 
 	public override string ToString ()

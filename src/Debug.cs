@@ -68,15 +68,15 @@ public static class Debug {
 	}
 	
 	[Conditional("UNITY_DEBUG")]
-	public static void DrawLine(UnityEngine.Vector3 start, UnityEngine.Vector3 end, UnityEngine.Color color = default(UnityEngine.Color), float duration = 0f, bool depthTest = true)
+	public static void DrawLine(UnityEngine.Vector3 start, UnityEngine.Vector3 end, UnityEngine.Color? color = null, float duration = 0f, bool depthTest = true)
 	{
-		UnityEngine.Debug.DrawLine(start, end, color, duration, depthTest);
+		UnityEngine.Debug.DrawLine(start, end, color ?? UnityEngine.Color.white, duration, depthTest);
 	}
 	
 	[Conditional("UNITY_DEBUG")]
-	public static void DrawRay(UnityEngine.Vector3 start, UnityEngine.Vector3 dir, UnityEngine.Color color = default(UnityEngine.Color), float duration = 0f, bool depthTest = true)
+	public static void DrawRay(UnityEngine.Vector3 start, UnityEngine.Vector3 dir, UnityEngine.Color? color = null, float duration = 0f, bool depthTest = true)
 	{
-		UnityEngine.Debug.DrawRay(start, dir, color, duration, depthTest);
+		UnityEngine.Debug.DrawRay(start, dir, color ?? UnityEngine.Color.white, duration, depthTest);
 	}
 	
 	[Conditional("UNITY_DEBUG")]

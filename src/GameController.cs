@@ -161,7 +161,7 @@ public class GameController : MonoBehaviour {
 			//add event to storm
 			StormApi.Instance.AddChangeEvent("fgce", new string[]{ 
 				GameVariables.selectedCarPrefabName + "_" + PlayerProfile.Instance.GetPlayerUpgradeLevel(GameVariables.selectedCarPrefabName),
-				player.DistanceTraveled.ToString(), player.CoinsCollected.ToString(), GameVariables.carsDestroyed.ToString()
+				player.DistanceTraveled.ToString(System.Globalization.CultureInfo.InvariantCulture), player.CoinsCollected.ToString(), GameVariables.carsDestroyed.ToString()
 			});
 			
 			var resultsGUI = (Instantiate(resultsPrefab) as GameObject).GetComponent<ResultsGUIController>();

@@ -65,6 +65,7 @@ public class HUDGUIController : MonoBehaviour
     private string speedString;
     private string hiscoreString;
     private string bannerMsg;
+    private Sequence bannerSequence;
 
     private bool fuelBarVisible = true;
     private bool blinkFuelBar = false;
@@ -293,6 +294,7 @@ public class HUDGUIController : MonoBehaviour
         bannerMsg = msg;
         // Restarts from off screen left, so a new message resets any banner already moving.
         checkpointMsgX = -sw;
+        if (bannerSequence != null) bannerSequence.Kill();
 
         Sequence sequence = new Sequence();
         // Half the time eases in to screen centre, half eases out past the right edge to 2 * sw.
@@ -301,6 +303,7 @@ public class HUDGUIController : MonoBehaviour
         sequence.Append(HOTween.To(this, checkpointMsgDuration / 2f, 
             new TweenParms().Prop("checkpointMsgX", sw * 2).Ease(EaseType.EaseInQuint)));
         sequence.Play();
+        bannerSequence = sequence;
     }
 
     /// <summary>

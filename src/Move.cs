@@ -5,6 +5,6 @@ public class Move : MonoBehaviour {
 	public float	speed = 1;
 	
 	void Update () {
-		transform.Translate(speed * direction);
+		transform.Translate(speed * direction * Time.deltaTime);
 	}
 }

@@ -33,7 +33,7 @@ public class MusicChain : MonoBehaviour {
 			if(!playInSequence && introStringArray.Length == 0)
 				currentClip			= Random.Range(0, totalStringArray.Length);
 			if(totalStringArray[currentClip].Contains(".")){
-				timerOffset = System.Convert.ToSingle(totalStringArray[currentClip]);
+				timerOffset = System.Convert.ToSingle(totalStringArray[currentClip], System.Globalization.CultureInfo.InvariantCulture);
 			}else{
 				audio.clip = audioClips[System.Convert.ToInt32(totalStringArray[currentClip])];
 				timerOffset =  audio.clip.length;
@@ -46,7 +46,7 @@ public class MusicChain : MonoBehaviour {
 				}else if(doesSequenceLoop){
 					currentClip = introStringArray.Length;
 				}else{
-					audio.Stop();
+					enabled = false;
 				}
 			}else{
 				if(currentClip < introStringArray.Length - 1)

@@ -245,6 +245,7 @@ public class PlayerCarController : MonoBehaviour {
 	}
 
 	void Crash() {
+		lives--;
 		// crash fx
 		crashFX.Play();
 		SoundFXManager.Instance.Play("CarCollision");

@@ -69,7 +69,7 @@ public class StormApi : MonoBehaviour
 	/////// PRIVATE STUFF ////////////////////////////
 	//////////////////////////////////////////////////
 
-	private StormApi() 
+	private void Awake() 
 	{
 		changeEventQueue = new Queue<ChangeEvent>();
 		lastChangeEventCheckTime = Utils.GetUnixTimeSeconds();
@@ -139,6 +139,7 @@ public class StormApi : MonoBehaviour
 		//if the api call timed out perform no callbacks
 		if ( requestTimer >= timeoutDuration )
 		{
+			www.Dispose();
 			if ( callback != null ) callback( false, API_FAIL_STRING );
 			yield break;
 		}
@@ -452,6 +453,7 @@ public class StormApi : MonoBehaviour
 		}
 		lastServerChangeEventID += changeEventSendCount;
 		changeEventSendCount = 0;
+		SaveChangeEventsToDisk();
 	}
 
 	//serializes to disk the current change event queue

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -70,15 +71,17 @@ public class RuleTests {
 		Reset();
 		StormApi.Instance.AddChangeEvent("bi", "MachineGunCar_1", "200");
 		StormApi.Instance.AddChangeEvent("tce", "1", "0");
+		StormApi.Instance.AddChangeEvent("x");
 		EngineHost.Frame();
 		EngineHost.ApplicationPause(true);
 		Assert.StartsWith("1,", PlayerPrefs.GetString("ChangeEvents"));
 		UnityEngine.Object.Destroy(StormApi.Instance.gameObject);
 		Set(typeof(StormApi), "instance", null);
 		var events = Events();
-		Assert.Equal(new[] { 1, 2 }, events.Select(e => e.id));
+		Assert.Equal(new[] { 1, 2, 3 }, events.Select(e => e.id));
 		Assert.Equal(new[] { "bi", "MachineGunCar_1", "200" }, Event(events[0]));
 		Assert.Equal(new[] { "tce", "1", "0" }, Event(events[1]));
+		Assert.Equal(new[] { "x" }, Event(events[2]));
 	}
 
 	[Fact]
@@ -162,6 +165,9 @@ public class RuleTests {
 	public void FuelDrainsAndRefillsToItsTargetWhileRefuellingAndLivesKeepTheCarAliveUntilItStops() {
 		Reset(TutorialDone);
 		PlayerCarController player = StartMain();
+		Traffic(0, player.transform.position.x, player.transform.position.z);
+		EngineHost.Frame();
+		Assert.Equal(player.maxLives - 1, player.Lives);
 		float fuel = player.Fuel;
 		Frames(50);
 		Assert.Equal(fuel - 1f / player.secsPerFuel, player.Fuel, 0.0001f);
@@ -232,6 +238,37 @@ public class RuleTests {
 		powerUps.Activate("Magnet", 4);
 		Assert.False(shown() || (bool)Get(player, "hasStarMode"));
 		Assert.IsType<MagnetPowerUpEffect>(Get(powerUps, "currPowerUp"));
+	}
+
+	[Fact]
+	public void UnderACommaDecimalCultureTheMusicWaitsOutItsPauseAnUnloopedChainEndsOnItsLastClipAndTheDistanceStaysOneField() {
+		Reset(TutorialDone);
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try {
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			PlayerCarController player = StartMain();
+			GameObject music = new GameObject("Music");
+			music.AddComponent<AudioSource>();
+			MusicChain chain = music.AddComponent<MusicChain>();
+			chain.audioClips = new[] { new AudioClip("a", 1), new AudioClip("b", 1) };
+			chain.introSequence = "";
+			chain.mainSequence = "0,1.5,1";
+			chain.doesSequenceLoop = false;
+			EngineHost.TakeSounds();
+			Frames(150);
+			Assert.True(music.audio.isPlaying);
+			Frames(350);
+			Assert.Equal(2, EngineHost.TakeSounds().Count(s => s == "Music"));
+			MoveTo(player, 400.5f);
+			Frames(5);
+			player.Kill();
+			Until(() => Controller().IsGameOver, 300);
+			ChangeEvent run = Events().Last(e => e.type == "fgce");
+			Assert.Equal(run.args, new ChangeEvent(run.ToCSV()).args);
+			Assert.Equal(player.DistanceTraveled, float.Parse(run.args[1], CultureInfo.InvariantCulture));
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	static Car Traffic(int prefab, float lane, float z) {

@@ -104,6 +104,8 @@ namespace Holoville.HOTween {
 
 		public void Play() => HOTween.Run(this);
 
+		public void Kill() => HOTween.running.Remove(this);
+
 		internal float Advance(float dt) {
 			while (current < tweens.Count) {
 				float left = tweens[current].Advance(dt);

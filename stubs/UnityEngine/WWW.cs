@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine {
@@ -17,6 +18,7 @@ namespace UnityEngine {
 		byte[] data;
 		string err;
 		AssetBundle bundle;
+		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		public readonly string url;
 
 		public WWW(string url) : this(url, new HttpRequestMessage(HttpMethod.Get, url), null) { }
@@ -27,8 +29,8 @@ namespace UnityEngine {
 			if (client == null) client = new HttpClient();
 			Task.Run(async () => {
 				try {
-					using (HttpResponseMessage response = await client.SendAsync(request)) {
-						data = await response.Content.ReadAsByteArrayAsync();
+					using (HttpResponseMessage response = await client.SendAsync(request, cancel.Token)) {
+						data = await response.Content.ReadAsByteArrayAsync(cancel.Token);
 						if (!response.IsSuccessStatusCode) err = (int)response.StatusCode + " " + response.ReasonPhrase;
 						else if (cacheKey != null) lock (bundleCache) bundleCache[cacheKey] = data;
 					}
@@ -46,6 +48,9 @@ namespace UnityEngine {
 		public AssetBundle assetBundle {
 			get { return bundle ?? (done && err == null && data != null ? bundle = new AssetBundle(data) { name = url } : null); }
 		}
+
+		// Stops a request still under way.
+		public void Dispose() { cancel.Cancel(); }
 
 		// Like Uri.EscapeDataString, but spaces become '+'.
 		public static string EscapeURL(string s) { return Uri.EscapeDataString(s).Replace("%20", "+"); }
