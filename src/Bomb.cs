@@ -14,9 +14,9 @@ public class Bomb : MonoBehaviour
 		SoundFXManager.Instance.Play("BombExplosion");
 		//bomb explosion prefab (basically explosion with damage on collision)
 		Instantiate(this.bombParticlesPrefab, this.transform.position, this.transform.rotation);
-		GameObject bombInstance = Instantiate(this.bombExplosionPrefab, this.transform.position, this.transform.rotation) as GameObject;
+		GameObject explosionInstance = Instantiate(this.bombExplosionPrefab, this.transform.position, this.transform.rotation) as GameObject;
 		// The explosion prefab must carry DestroyByTime; its lifetime comes from the weapon
 		// multiplier.
-		bombInstance.GetComponent<DestroyByTime>().lifeTime = this.bombLifeTime;
+		explosionInstance.GetComponent<DestroyByTime>().lifeTime = this.bombLifeTime;
 	}
 }

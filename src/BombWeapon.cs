@@ -24,17 +24,17 @@ public class BombWeapon : Weapon
 	internal override void StartFire()
 	{
 		//create bomb instance
-		GameObject bullet = Instantiate(this.bombPrefab) as GameObject;
+		GameObject bomb = Instantiate(this.bombPrefab) as GameObject;
 		
 		//positioning and velocity
-		bullet.transform.position = transform.position + this.shotPosition;
+		bomb.transform.position = transform.position + this.shotPosition;
 		// The bomb takes the car's forward speed plus the throw speed, so it leaves ahead of the
 		// moving car.
-		bullet.rigidbody.velocity = new Vector3(0.0f, 0.0f, this.rigidbody.velocity.z) + this.shotSpeed;
+		bomb.rigidbody.velocity = new Vector3(0.0f, 0.0f, this.rigidbody.velocity.z) + this.shotSpeed;
 		// Random spin up to the physics angular velocity limit.
-		bullet.rigidbody.angularVelocity = Random.insideUnitSphere * Physics.maxAngularVelocity;
+		bomb.rigidbody.angularVelocity = Random.insideUnitSphere * Physics.maxAngularVelocity;
 		
 		//assign lifetime to bomb instance
-		bullet.GetComponent<Bomb>().bombLifeTime = this.bombLifeTime;
+		bomb.GetComponent<Bomb>().bombLifeTime = this.bombLifeTime;
 	}
 }

@@ -30,11 +30,10 @@ public class CheckpointManager : MonoBehaviour {
 
     public float Progress {
         get {
-            // a is the length of the current checkpoint span and b its start, so progress runs
-            // from 0 at the last checkpoint to 1 at the next.
-            float a = playerCPIncrement / checkpointDistMult;
-            float b = playerCurrCPDist - a;
-            return (player.DistanceTraveled - b) / a;
+            // Progress runs from 0 at the last checkpoint to 1 at the next.
+            float spanLength = playerCPIncrement / checkpointDistMult;
+            float spanStart = playerCurrCPDist - spanLength;
+            return (player.DistanceTraveled - spanStart) / spanLength;
         }
     }
 

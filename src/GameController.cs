@@ -240,8 +240,8 @@ public class GameController : MonoBehaviour {
 		AppConstants.SetIfExists("powerupSpawnSkipMin", ref obsMan.powerupSpawnSkipMin);
 		
 		//ground stuffs
-		GroundManager grondMan = GetComponent<GroundManager>();
-		AppConstants.SetIfExists("groundSectionMax", ref grondMan.sectionMax);
-		AppConstants.SetIfExists("groundSectionMin", ref grondMan.sectionMin);
+		GroundManager groundMan = GetComponent<GroundManager>();
+		AppConstants.SetIfExists("groundSectionMax", ref groundMan.sectionMax);
+		AppConstants.SetIfExists("groundSectionMin", ref groundMan.sectionMin);
 	}
 }

@@ -80,8 +80,8 @@ public class GarageGUIController : MonoBehaviour
 
         // The flick handler is attached to the main camera's FlickGesture; a flick left goes to
         // the next car.
-        var tapGesture = GameObject.FindWithTag("MainCamera").GetComponent<FlickGesture>();
-        tapGesture.StateChanged += HandleFlick;
+        var flickGesture = GameObject.FindWithTag("MainCamera").GetComponent<FlickGesture>();
+        flickGesture.StateChanged += HandleFlick;
 
         GameObject upgradeFX = Instantiate(upgradeFXPrefab) as GameObject;
         upgradeFX.transform.parent = transform;

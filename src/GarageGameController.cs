@@ -157,8 +157,8 @@ public class GarageGameController : MonoBehaviour {
 		float fromX = carsTransform.position.x;
 		float toX = fromX + sign*carsOffset;
 
-		Renderer[] renderers1 = carList[currCarIndex].GetComponentsInChildren<Renderer>();
-		Renderer[] renderers2 = carList[currCarIndex-sign].GetComponentsInChildren<Renderer>();
+		Renderer[] selectedRenderers = carList[currCarIndex].GetComponentsInChildren<Renderer>();
+		Renderer[] previousRenderers = carList[currCarIndex-sign].GetComponentsInChildren<Renderer>();
 
 		float timer = duration;
 		while (timer > 0f) {
@@ -166,13 +166,13 @@ public class GarageGameController : MonoBehaviour {
 			tempPos.x = Mathf.SmoothStep(fromX, toX, t);
 			carsTransform.position = tempPos;
 
-			float col1 = Mathf.SmoothStep(dimAmount, 1, t);
-			Color color1 = new Color(col1, col1, col1);
-			foreach (Renderer r in renderers1) { r.material.color = color1; }
+			float selectedShade = Mathf.SmoothStep(dimAmount, 1, t);
+			Color selectedColor = new Color(selectedShade, selectedShade, selectedShade);
+			foreach (Renderer r in selectedRenderers) { r.material.color = selectedColor; }
 
-			float col2 = Mathf.SmoothStep(1, dimAmount, t);
-			Color color2 = new Color(col2, col2, col2);
-			foreach (Renderer r in renderers2) { r.material.color = color2; }
+			float previousShade = Mathf.SmoothStep(1, dimAmount, t);
+			Color previousColor = new Color(previousShade, previousShade, previousShade);
+			foreach (Renderer r in previousRenderers) { r.material.color = previousColor; }
 
 			timer -= Time.deltaTime;
 			yield return null;

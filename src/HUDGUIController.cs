@@ -236,11 +236,11 @@ public class HUDGUIController : MonoBehaviour
                 GUI.DrawTextureWithTexCoords(r, fuelBarStyle.normal.background, new Rect(0f, 0f, player.Fuel, 1f));
 
                 // fuel prog bar
-                float xw = checkpointMgr.Progress;
+                float progress = checkpointMgr.Progress;
                 GUIUtils.DrawTexture(fuelProgStyle, 
                     new Rect((sw - fuelBarBgStyle.fixedWidth) / 2f, sh - fuelBarBgStyle.fixedHeight - fuelBarBgStyle.margin.bottom,
                         fuelBarBgStyle.fixedWidth, fuelBarBgStyle.fixedHeight),
-                    xw * (fuelBarStyle.fixedWidth - fuelProgStyle.margin.left - fuelProgStyle.margin.right - fuelProgStyle.fixedWidth), 0f);
+                    progress * (fuelBarStyle.fixedWidth - fuelProgStyle.margin.left - fuelProgStyle.margin.right - fuelProgStyle.fixedWidth), 0f);
             }
 
             // banner message

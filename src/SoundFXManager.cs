@@ -24,12 +24,12 @@ public class SoundFXManager : MonoBehaviour {
 	void Start () {
 		// Each child AudioSource is keyed by its object name. Two children with the same name make
 		// Add throw.
-		AudioSource[] render = gameObject.GetComponentsInChildren<AudioSource>();
+		AudioSource[] audioSources = gameObject.GetComponentsInChildren<AudioSource>();
 
 		sounds = new Dictionary<string, AudioSource>();
 
-		foreach(AudioSource r in render) {
-			sounds.Add(r.name, r);
+		foreach(AudioSource source in audioSources) {
+			sounds.Add(source.name, source);
 		}
 	}
 

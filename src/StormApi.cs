@@ -434,10 +434,10 @@ public class StormApi : MonoBehaviour
 		//and when the change event is applied, we can use this id as our most latest revision
 		//this is important to keep track of
 		string changeEventsCSVString = GetChangeEventQueueCSVsString();
-		string gzippedString = WWW.EscapeURL( "{\"changeEvents\":\"" + changeEventsCSVString + "\"}" );
+		string escapedString = WWW.EscapeURL( "{\"changeEvents\":\"" + changeEventsCSVString + "\"}" );
 
 		JSONNode paramNode = new JSONClass();
-		paramNode[ "piggyBackedInfo" ] = gzippedString;
+		paramNode[ "piggyBackedInfo" ] = escapedString;
 		PerformApiRequest( "applyChanges", paramNode.ToString(), ChangeEventCallback );
 	}
 	
