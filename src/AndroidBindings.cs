@@ -25,13 +25,11 @@ public class AndroidBindings : CrossPlatformBindings {
 	}
 
 	public override string GetADID() {
-		string adid = androidHelper.Call<string>("getADID");
-		return adid;
+		return androidHelper.Call<string>("getADID");
 	}
 
 	public override string GetASID() {
-		string asid = androidHelper.Call<string>("getASID");
-		return asid;
+		return androidHelper.Call<string>("getASID");
 	}
 
 	public override string GetMacAddress() {

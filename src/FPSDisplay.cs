@@ -26,8 +26,7 @@ public class FPSDisplay : MonoBehaviour
 		if( timeleft <= 0.0 )
 		{
 		    float fps = accum / frames;
-		    string format = string.Format("{0:F2} FPS",fps);
-		    guiText.text = format;
+		    guiText.text = string.Format("{0:F2} FPS",fps);
 		    
 			if(fps < 10)
 				guiText.material.color = Color.red;

@@ -11,7 +11,7 @@ public static class GUIUtils {
     
     public static float AspectRatio {
         get {
-            return ((float) Screen.width) / ((float)Screen.height);
+            return (float)Screen.width / Screen.height;
         }
     }
 

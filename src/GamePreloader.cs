@@ -22,8 +22,8 @@ public class GamePreloader : MonoBehaviour {
 		// Random.Range with int arguments excludes the maximum, so every index is valid; an empty
 		// hint list leaves nothing to pick.
 		jn = jn[Random.Range(0, jn.Count)];
-		msgTitle = (string)jn["title"];
-		msgBody = (string)jn["body"];
+		msgTitle = jn["title"];
+		msgBody = jn["body"];
 		
 		// The configured preloaderDuration replaces the default only when it is present.
 		AppConstants.SetIfExists("preloaderDuration", ref waitDuration);

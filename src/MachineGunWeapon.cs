@@ -29,7 +29,7 @@ public class MachineGunWeapon : Weapon {
 			activeDuration = multiplier - 100.0f;
 			// This keeps the time for one full sweep unchanged. With 3 offsets and 6 extra, the
 			// interval is divided by 9 / 3 = 3.
-			shotInterval = shotInterval / ((float)(additionalSpreadsForMaxLevel + startPositionOffsets.Length) / (float)startPositionOffsets.Length);
+			shotInterval = shotInterval / ((float)(additionalSpreadsForMaxLevel + startPositionOffsets.Length) / startPositionOffsets.Length);
 
 			// Pads the first and last offsets outward. [a,b,c] becomes [a,a,a,a,b,c,c,c,c], so the
 			// three outer slots on each side get the angled shots below.

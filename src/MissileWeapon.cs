@@ -21,7 +21,7 @@ public class MissileWeapon : Weapon {
 	/// missiles fire again on every activation.
 	/// </summary>
 	internal override void StartFire() {
-		var missile = ((GameObject)Instantiate(missilePrefab));
+		var missile = (GameObject)Instantiate(missilePrefab);
 		missile.transform.position = transform.position + shotPosition;
 		missile.rigidbody.velocity = new Vector3(0, 0, rigidbody.velocity.z + shotSpeed);
 		missile.GetComponent<ConstantAcceleration>().acceleration = new Vector3(0, 0, shotAccel);
@@ -36,7 +36,7 @@ public class MissileWeapon : Weapon {
 
 			//fire 2 extra missiles at 0.4 and 0.8
 			if(lastTFired < 0.4f && tActive > 0.4f) {
-				var missile = ((GameObject)Instantiate(missilePrefab));
+				var missile = (GameObject)Instantiate(missilePrefab);
 				// The first extra missile is placed 1 unit toward -x and 0.75 behind the main
 				// launch point. The 0.8 missile mirrors it on +x.
 				missile.transform.position = transform.position + shotPosition + new Vector3(-1, 0, -0.75f);
@@ -45,7 +45,7 @@ public class MissileWeapon : Weapon {
 				lastTFired = tActive;
 			}
 			else if(lastTFired < 0.8f && tActive > 0.8f) {
-				var missile = ((GameObject)Instantiate(missilePrefab));
+				var missile = (GameObject)Instantiate(missilePrefab);
 				missile.transform.position = transform.position + shotPosition + new Vector3(1, 0, -0.75f);
 				missile.rigidbody.velocity = new Vector3(0, 0, rigidbody.velocity.z + shotSpeed);
 				missile.GetComponent<ConstantAcceleration>().acceleration = new Vector3(0, 0, shotAccel);

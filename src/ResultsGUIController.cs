@@ -114,7 +114,7 @@ public class ResultsGUIController : MonoBehaviour {
 		string lastUnlockCar = null;
 		
 		foreach(string carName in ((SimpleJSON.JSONClass)AppConstants.Get("carsData")).Keys) {
-			float unlockScore = (float)AppConstants.Get("carsData")[carName]["unlockScore"].AsFloat;
+			float unlockScore = AppConstants.Get("carsData")[carName]["unlockScore"].AsFloat;
 
 			// The strict greater-than means a car with unlockScore 0 is never returned, and on
 			// equal scores the first key wins.
@@ -136,7 +136,7 @@ public class ResultsGUIController : MonoBehaviour {
 		string nextUnlockCar = null;
 		
 		foreach(string carName in ((SimpleJSON.JSONClass)AppConstants.Get("carsData")).Keys) {
-			float unlockScore = (float)AppConstants.Get("carsData")[carName]["unlockScore"].AsFloat;
+			float unlockScore = AppConstants.Get("carsData")[carName]["unlockScore"].AsFloat;
 
 			if(score < unlockScore && unlockScore < nextUnlockScore) {
 				nextUnlockScore = unlockScore;

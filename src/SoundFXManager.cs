@@ -44,9 +44,7 @@ public class SoundFXManager : MonoBehaviour {
 			return;
 		}
 
-		AudioSource r = sounds[name];
-
-		r.Play();
+		sounds[name].Play();
 	}
 
 	public void Stop(string name) {

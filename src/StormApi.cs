@@ -242,7 +242,7 @@ public class StormApi : MonoBehaviour
 		lastServerChangeEventID = currChangeEventID = gameDataJSON["changeEventVersion"].AsInt;
 		
 		//store the new session token
-		sessionToken = (string) gameDataJSON["session"]["token"];
+		sessionToken = gameDataJSON["session"]["token"];
 		
 		//interpret the app constants and adjust app behavior
 		AppConstants.LoadAppConstants( gameDataJSON["appConstants"].ToString() );

@@ -273,7 +273,7 @@ public class TutorialManager : MonoBehaviour
 		
 		for(int i = 0; i < sectionJSON["disabledUIs"].Count; i++)
 		{
-			string uiName = (string)sectionJSON["disabledUIs"][i];
+			string uiName = sectionJSON["disabledUIs"][i];
 			switch(uiName) 
 			{
 				case "arrows":

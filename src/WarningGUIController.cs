@@ -27,7 +27,7 @@ public class WarningGUIController : MonoBehaviour {
 		}
 		
 		SimpleJSON.JSONNode jn = SimpleJSON.JSON.Parse(PlayerPrefs.GetString("mandatoryNoticeJSON"));
-		msgBody = (string)jn["text"];
+		msgBody = jn["text"];
 		// If hasButton is false the screen has no way out, which blocks the player on this notice.
 		hasButton = jn["hasButton"].AsBool;
 		
