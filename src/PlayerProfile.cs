@@ -152,8 +152,8 @@ public class PlayerProfile {
 	/***** Tutorial *****/
 	public bool TutorialComplete {
 		get {
-			// -1 when never set. 100 or more counts as complete.
-			return PlayerPrefs.GetInt("TutorialProgress", -1) >= 100;
+			// -1 when never set. TUTORIAL_COMPLETE_MAGIC or more counts as complete.
+			return PlayerPrefs.GetInt("TutorialProgress", -1) >= TutorialManager.TUTORIAL_COMPLETE_MAGIC;
 		}
 	}
 

@@ -61,7 +61,7 @@ public class TutorialManager : MonoBehaviour
 	private Rect shootButtonRect;
 	private Rect jumpButtonRect;
 	private Rect hilightRect;
-	private Rect hilightUVRect = new Rect(0f, 0f, 1f, 1f);
+	private Rect hilightUVRect = GUIUtils.UnitRect;
 	private Texture2D hilightTex;
 	
 	// Message variables
