@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
-// One test per job of DESIGN's list, through the start program and the API server stand-in.
+// One test per job of the game, through the start program and the API server stand-in.
 public class JobTests {
 	const string Done = "TutorialProgress\ti\t100";
 
